@@ -1,0 +1,28 @@
+using UnityEngine;
+
+public class CameraFollow : MonoBehaviour
+{
+    public Transform playerToFollowTransform; 	// 	The transform which camera has to follow.
+    private Transform aimTarget;
+    private Vector3 followPoint;
+    private Vector3 moveVelocity = Vector3.zero;
+
+    [SerializeField] protected float m_ForwardThreshold = 5f;
+    [SerializeField] protected float m_DampTime = 0.2f;			//	Sooths the camera movements.
+
+    private void LateUpdate()
+    {
+        // Camera moes with basic logic.
+        if (playerToFollowTransform == null)
+        {
+            // Early out if we don't have a player
+            return;
+        }
+
+        followPoint = playerToFollowTransform.position;
+
+        // Unscaled time keeps the camera following at the same rate while the game's time scale is
+        // changed.
+        transform.position = Vector3.SmoothDamp(transform.position, followPoint, ref moveVelocity, m_DampTime, Mathf.Infinity, Time.unscaledDeltaTime);
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Uses BaseEnemyTank unchanged.
+/// </summary>
+public class EnemyTank1 : BaseEnemyTank
+{
+}

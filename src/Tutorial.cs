@@ -1,0 +1,12 @@
+using UnityEngine;
+
+/// <summary>
+/// Holds no behaviour of its own.
+/// </summary>
+public class Tutorial : MonoBehaviour {
+
+	void Start () {
+	
+	}
+
+}
