@@ -9,6 +9,20 @@ public class CameraFollow : MonoBehaviour
 
     [SerializeField] protected float m_ForwardThreshold = 5f;
     [SerializeField] protected float m_DampTime = 0.2f;			//	Sooths the camera movements.
+    private Quaternion startRotation;
+
+    private void Awake()
+    {
+        startRotation = transform.rotation;
+    }
+
+    public void SetTarget(GameObject target, bool invertedControl)
+    {
+        playerToFollowTransform = target.transform;
+        // The inverted side sees the field turned 180 degrees about the vertical axis, as
+        // BaseTankPVP.MoveTo and CalculateAngleTower assume for it.
+        transform.rotation = Quaternion.Euler(0, invertedControl ? 180 : 0, 0) * startRotation;
+    }
 
     private void LateUpdate()
     {

@@ -92,6 +92,9 @@ public class SoundManager : MonoBehaviour
 
     public void MuteMusic()
     {
-        
+        // Kept in the saved options, so Load and PlayGameBackgroundMusic keep the music off.
+        bgMusicSource.mute = true;
+        OthersManager.instance.info.isMusic = false;
+        OthersManager.instance.Save();
     }
 }

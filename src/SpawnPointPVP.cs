@@ -16,7 +16,7 @@ public class SpawnPointPVP : MonoBehaviour
         {
             invertedControl = true;
         }
-        FindObjectOfType<Camera>().GetComponent<FollowCamera>().SetTarget(newPlayer.GetComponentInChildren<HeroTankPVP>().gameObject, invertedControl);
+        FindObjectOfType<Camera>().GetComponent<CameraFollow>().SetTarget(newPlayer.GetComponentInChildren<HeroTankPVP>().gameObject, invertedControl);
         HeroTankPVP hero = newPlayer.GetComponentInChildren<HeroTankPVP>();
         JoystickPVP joystick = FindObjectOfType<JoystickPVP>();
         AttackButtonPVP button = FindObjectOfType<AttackButtonPVP>();
