@@ -37,6 +37,17 @@ public class MenuTests
 	}
 
 	[Fact]
+	public void SettingsApplyTheSavedQualityAndKeepItWhenNoToggleIsOn()
+	{
+		using Harness h = new Harness().Start("MainMenu", "call OthersManager SetQualityLevel Low", "load Settings additive");
+		Assert.Equal(0, QualitySettings.GetQualityLevel());
+		Assert.True(Harness.Get<Toggle>("ToggleLow").isOn);
+		h.Do("call Settings ClickToggleQuality", "call Settings RefreshToggle");
+		Assert.Equal(0, QualitySettings.GetQualityLevel());
+		Assert.Equal("Low", OthersManager.instance.info.quality);
+	}
+
+	[Fact]
 	public void ClosingSettingsInTheLevelResumesItAndShowsTheChosenPadMirrored()
 	{
 		using Harness h = new Harness().Start("Level", "call MenuInGame ClickPause", "load Settings additive",
@@ -107,5 +118,14 @@ public class MenuTests
 		h.Start("Level");
 		Assert.Equal(1, Count(h.Output, "music GameMusic"));
 		Assert.True(SoundManager.instance.bgMusicSource.mute);
+	}
+
+	[Fact]
+	public void MenuMusicRestartsOnlyWhenComingBackFromOtherMusic()
+	{
+		using Harness h = new Harness().Start("MainMenu", "load MainMenu", "frames 1");
+		Assert.Equal(1, Count(h.Output, "music MenuMusic"));
+		h.Do("load Level", "frames 1", "load MainMenu", "frames 1");
+		Assert.Equal(2, Count(h.Output, "music MenuMusic"));
 	}
 }
