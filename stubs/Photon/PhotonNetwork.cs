@@ -158,6 +158,7 @@ public static class PhotonNetwork
 		player = new PhotonPlayer(-1);
 		networkingPeer.LastSendAckTime = 0;
 		serializeClock = 0;
+		nextRoom = 0;
 	}
 
 	/// <summary>Queues an answer of the cloud: applied, then sent to every active script, next frame.</summary>
@@ -206,6 +207,8 @@ public static class PhotonNetwork
 
 	public static void Disconnect()
 	{
+		// Leaving the room this way also cleans up what was instantiated in it.
+		if (room != null) DestroyAll();
 		room = null;
 		connected = false;
 		state = ClientState.PeerCreated;
@@ -243,6 +246,9 @@ public static class PhotonNetwork
 
 	public static bool LeaveRoom(bool becomeInactive = true)
 	{
+		// Only a joined client can leave; what was instantiated in the room goes with it.
+		if (state != ClientState.Joined) return false;
+		DestroyAll();
 		room = null;
 		remote = null;
 		state = ClientState.Leaving;
