@@ -287,7 +287,11 @@ namespace UnityEngine
 		static void Step(Coroutine c)
 		{
 			c.steppedFrame = frameCount;
-			if (!c.routine.MoveNext())
+			bool more;
+			// As in Unity, an exception in a coroutine is logged and ends that coroutine; the game goes on.
+			try { more = c.routine.MoveNext(); }
+			catch (Exception e) { Console.WriteLine(e.GetType().Name + ": " + e.Message); more = false; }
+			if (!more)
 			{
 				c.done = true;
 				return;
