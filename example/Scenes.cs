@@ -135,7 +135,7 @@ public static class Scenes
 	/// <summary>A touch pad: the movement joystick at the lower left and the attack control at the lower right.</summary>
 	static Transform ControlPad(string name, Transform canvas, string attackName, bool attackIsJoystick)
 	{
-		GameObject pad = Build.Ui(name, 0, 0, Screen.width, Screen.height, canvas, false);
+		GameObject pad = Build.Ui(name, 0, 0, Screen.width, Screen.height, canvas);
 		Build.Pad("MoveJoystick", -710, -290, pad.transform, out Image knob).Add<MoveJoystick>().centerJoystick = knob;
 		if (attackIsJoystick)
 			Build.Pad(attackName, 710, -290, pad.transform, out knob);

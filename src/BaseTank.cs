@@ -162,9 +162,9 @@ public class BaseTank : MonoBehaviour, ExplosionListener {
 
 	public void TakeDamage(int damage, BaseBullet bullet)
 	{
-        // The < 0 check lets a tank already at exactly 0 go through once more; repeated death
-        // handling is stopped by Destroy.
-        if (countHealth < 0 || noTakingDamage)
+        // A tank already at 0 is dead (Destroy waits for the frame's end), so later hits in the
+        // same frame are ignored.
+        if (countHealth <= 0 || noTakingDamage)
             return;
         countHealth -= damage;
 
