@@ -42,6 +42,7 @@ public static class Prefabs
 		bullet = Bullet<Bullet>("Bullet");
 		bulletTriple = Bullet<Bullet>("BulletTriple");
 		bulletPower = Bullet<BulletPower>("BulletPower");
+		((BulletPower)bulletPower).countContactWithWalls = 0;
 		bulletTarget = Bullet<BulletTarget>("BulletTarget");
 		BulletCurve curve = Bullet<BulletCurve>("BulletCurve");
 		curve.explosionPrefab = explosion;
@@ -94,6 +95,7 @@ public static class Prefabs
 		tank.spawnerBulletTransform = spawner;
 		tank.bulletPrefab = shell;
 		tank.addedAngle = 180;
+		tank.startAngleTowerObject = 180;
 		tank.isHero = tag == "Hero";
 		tank.shotAnimationParticle = Build.Particles("ShotParticle", spawner);
 		tank.shootSound = Build.Clip("Shot");

@@ -106,7 +106,10 @@ public static class Scenes
 		Build.Ground();
 		Build.Border();
 		HeroTank hero = Prefabs.Hero(Vector3.zero);
-		camera.gameObject.Add<CameraFollow>().playerToFollowTransform = hero.transform;
+		// The follow script moves a rig to the hero; the camera stays 10 units above it.
+		GameObject rig = Build.Obj("CameraRig", Vector3.zero);
+		camera.transform.SetParent(rig.transform, true);
+		rig.Add<CameraFollow>().playerToFollowTransform = hero.transform;
 		Object.Instantiate(Prefabs.spawnable["EnemyTank"], new Vector3(-8, 0, 12), Quaternion.identity).name = "EnemyTank";
 
 		GameObject canvas = Build.Canvas();
@@ -119,6 +122,7 @@ public static class Scenes
 		manager.healthBar = Build.Image("HealthBar", 0, 500, canvas.transform, 400, 40);
 		manager.winMenu = Menu("WinMenu", canvas.transform, "Level complete");
 		manager.gameOverMenu = Menu("GameOverMenu", canvas.transform, "Game over");
+		Build.Obj("PreloadEffects", new Vector3(0, -5, 0)).Add<PreloadAndDestroy>();
 
 		MenuInGame menu = Build.Obj("MenuInGame", Vector3.zero).Add<MenuInGame>();
 		menu.pauseMenu = Menu("PauseMenu", canvas.transform, "Pause");
