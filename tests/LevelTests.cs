@@ -214,6 +214,7 @@ public class LevelTests
 	{
 		using Harness h = new Harness().Start("Level", "platform WindowsEditor", "spawn Barrel 6 -6", "spawn Barrel 6 -7.5", "spawn TileDestroy -4 -6",
 			"spawn GateButton 3 0", "spawn Teleports 7 0", "spawn TileElement -8 -15", "frames 1");
+		Assert.NotNull(GameObject.Find("PreloadEffects"));
 		h.Do(At("click", new Vector3(6, 0.5f, -6)), "frames 75");
 		Assert.Null(GameObject.Find("Barrel(Clone)"));
 		Assert.Equal(2, Object.FindObjectsOfType<Explosion>().Length);
