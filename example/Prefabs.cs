@@ -222,6 +222,7 @@ public static class Prefabs
 		tank.spawnerBulletTransform = spawner;
 		tank.bulletPrefab = bulletPVP;
 		tank.addedAngle = 180;
+		tank.startAngleTowerObject = 180;
 		tank.shotAnimationParticle = Build.Particles("ShotParticle", spawner);
 		tank.shootSound = Build.Clip("Shot");
 		tank.hitSound = Build.Clip("Hit");
