@@ -48,7 +48,7 @@ namespace UnityEngine
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => Engine.Clone(original, position, rotation);
 		public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
 		public static T[] FindObjectsOfType<T>() where T : Object =>
-			Engine.SceneOrder().Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<T>().Concat(g is T t ? new[] { t } : new T[0])).ToArray();
+			Engine.SceneOrder().Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<T>()).ToArray();
 	}
 
 	public sealed class GameObject : Object
@@ -161,7 +161,7 @@ namespace UnityEngine
 
 	public class Transform : Component, IEnumerable
 	{
-		Transform parentTransform;
+		internal Transform parentTransform;
 		internal List<Transform> children = new List<Transform>();
 		Vector3 localPos;
 		Quaternion localRot = Quaternion.identity;

@@ -363,7 +363,7 @@ namespace UnityEngine
 			Transform t = (Transform)source.transform.ShallowCopy();
 			t.gameObject = g;
 			t.children = new List<Transform>();
-			typeof(Transform).GetField("parentTransform", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(t, null);
+			t.parentTransform = null;
 			g.transform = t;
 			g.components.Add(t);
 			map[source.transform] = t;
@@ -371,7 +371,7 @@ namespace UnityEngine
 			if (parent != null)
 			{
 				parent.children.Add(t);
-				typeof(Transform).GetField("parentTransform", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(t, parent);
+				t.parentTransform = parent;
 			}
 			foreach (Component c in source.components)
 			{
