@@ -139,12 +139,7 @@ namespace UnityEngine
 			if (a.IsSphere || b.IsSphere)
 			{
 				Collider s = a.IsSphere ? a : b, o = s == a ? b : a;
-				Vector3 c = s.transform.TransformPoint(s.center);
-				float r = ((SphereCollider)s).WorldRadius + margin;
-				if (o.IsSphere)
-					return Vector3.Distance(c, o.transform.TransformPoint(o.center)) <= r + ((SphereCollider)o).WorldRadius;
-				o.Bounds(out Vector3 min, out Vector3 max);
-				return DistanceToBox(c, min, max) <= r;
+				return Distance(s.transform.TransformPoint(s.center), o) <= ((SphereCollider)s).WorldRadius + margin;
 			}
 			a.Bounds(out Vector3 amin, out Vector3 amax);
 			b.Bounds(out Vector3 bmin, out Vector3 bmax);
@@ -153,8 +148,11 @@ namespace UnityEngine
 			return true;
 		}
 
-		static float DistanceToBox(Vector3 p, Vector3 min, Vector3 max)
+		/// <summary>From a point to the collider's surface; 0 or less inside it.</summary>
+		static float Distance(Vector3 p, Collider c)
 		{
+			if (c is SphereCollider s) return Vector3.Distance(p, s.transform.TransformPoint(s.center)) - s.WorldRadius;
+			c.Bounds(out Vector3 min, out Vector3 max);
 			Vector3 q = new Vector3(Mathf.Clamp(p.x, min.x, max.x), Mathf.Clamp(p.y, min.y, max.y), Mathf.Clamp(p.z, min.z, max.z));
 			return Vector3.Distance(p, q);
 		}
@@ -172,10 +170,10 @@ namespace UnityEngine
 				if (delta == Vector3.zero) continue;
 				List<Collider> own = all.Where(c => c.attachedRigidbody == body).ToList();
 				List<Collider> blockers = all.Where(c => !c.isTrigger && (!c.attachedRigidbody || c.attachedRigidbody.isKinematic) && !own.Contains(c)).ToList();
+				List<Collider> solid = own.Where(c => !c.isTrigger).ToList();
 				for (int axis = 0; axis < 3; axis++)
 				{
 					if (delta[axis] == 0) continue;
-					var solid = own.Where(c => !c.isTrigger).ToList();
 					var before = new HashSet<Collider>(blockers.Where(b => solid.Any(o => Collide(o, b) && Overlap(o, b, -1e-4f))));
 					Vector3 p = body.transform.position;
 					p[axis] += delta[axis];
@@ -314,11 +312,6 @@ namespace UnityEngine
 		public static Collider[] OverlapSphere(Vector3 position, float radius) => OverlapSphere(position, radius, AllLayers);
 
 		public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask) =>
-			Live().Where(c => (layerMask & 1 << c.gameObject.layer) != 0).Where(c =>
-			{
-				if (c is SphereCollider s) return Vector3.Distance(position, s.transform.TransformPoint(s.center)) <= radius + s.WorldRadius;
-				c.Bounds(out Vector3 min, out Vector3 max);
-				return DistanceToBox(position, min, max) <= radius;
-			}).ToArray();
+			Live().Where(c => (layerMask & 1 << c.gameObject.layer) != 0 && Distance(position, c) <= radius).ToArray();
 	}
 }
