@@ -14,7 +14,7 @@ public class BaseJoystick : MonoBehaviour
     {
         rectTransform = GetComponent<RectTransform>();
         // The knob's starting position is in screen space. Every drag is measured against this
-        // fixed point.
+        // point, taken again at each touch, since the pad may have moved to the other hand's side.
         startCenterPosition = centerJoystick.rectTransform.position;
         lastCenterPosition = Vector2.zero;
         // The drag limit is half the control's scaled width, in screen units.
@@ -69,6 +69,7 @@ public class BaseJoystick : MonoBehaviour
     //=======================================
     public void OnPointerDown(PointerEventData data)
     {
+        startCenterPosition = centerJoystick.rectTransform.position;
         TouchBegan(data);
     }
 

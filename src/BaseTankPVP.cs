@@ -338,8 +338,8 @@ public class BaseTankPVP : Photon.MonoBehaviour, ExplosionListener
     public void TakeDamage(int damage, BaseBulletPVP bullet)
     {
         // Damage is applied only on the owner's copy, which then sends the result to the other
-        // client by RPC.
-        if (countHealth < 0 || !photonView.isMine)
+        // client by RPC. A tank already at 0 is dead, so later hits in the same step are ignored.
+        if (countHealth <= 0 || !photonView.isMine)
             return;
 
         if (photonView.isMine)

@@ -33,7 +33,8 @@ public class CameraFollow : MonoBehaviour
             return;
         }
 
-        followPoint = playerToFollowTransform.position;
+        // The camera keeps its own height and follows the target across the field.
+        followPoint = new Vector3(playerToFollowTransform.position.x, transform.position.y, playerToFollowTransform.position.z);
 
         // Unscaled time keeps the camera following at the same rate while the game's time scale is
         // changed.

@@ -40,7 +40,11 @@ public class MenuInGame : MonoBehaviour
 	void ShowControl(GameObject control, bool isShown)
 	{
 		control.SetActive(isShown);
-		// A negative x scale mirrors the pad for the left hand, as in Settings.
-		control.transform.localScale = new Vector3(OthersManager.instance.info.useControlLeftHand ? -1 : 1, 1, 1);
+		// A negative x scale mirrors the pad for the left hand, as in Settings, so its parts trade
+		// sides; each part is mirrored back, so that it works as on the right hand.
+		Vector3 scale = new Vector3(OthersManager.instance.info.useControlLeftHand ? -1 : 1, 1, 1);
+		control.transform.localScale = scale;
+		foreach (Transform part in control.transform)
+			part.localScale = scale;
 	}
 }

@@ -37,6 +37,8 @@ public class Harness : IDisposable
 	public string Output => output.ToString();
 	public static GameObject Find(string name) => GameObject.Find(name);
 	public static T Get<T>(string name) where T : Component => GameObject.Find(name).GetComponent<T>();
+	/// <summary>How many times PART occurs in TEXT.</summary>
+	public static int Count(string text, string part) => (text.Length - text.Replace(part, "").Length) / part.Length;
 
 	public void Dispose()
 	{

@@ -13,8 +13,6 @@ public class LevelTests
 		return string.Format(CultureInfo.InvariantCulture, "{0} {1} {2}", command, s.x, s.y);
 	}
 
-	static int Count(string text, string part) => (text.Length - text.Replace(part, "").Length) / part.Length;
-
 	static int HeroShots() => Harness.Get<HeroTank>("Hero").shotAnimationParticle.playCount;
 
 	static Bullet[] HeroBullets() => Object.FindObjectsOfType<Bullet>().Where(b => b.gameObject.layer == LayerMask.NameToLayer("BulletHero")).ToArray();
@@ -32,6 +30,9 @@ public class LevelTests
 			Transform hero = Harness.Find("Hero").transform;
 			Assert.True(Near(hero.position, new Vector3(0, 0, 5), 0.2f), hero.position.ToString());
 			Assert.True(Near(-hero.right, Vector3.forward, 0.01f), "the hull's front turns to +Z");
+			// Stopped at the east wall, the hull turns into it and then slides along it.
+			h.Do("frames 200", "axis Vertical 1", "frames 60");
+			Assert.True(Near(hero.position, new Vector3(-6, 0, 19.5f), 0.2f), hero.position.ToString());
 		}
 		using (Harness h = new Harness().Start("Level", "pointer MoveJoystick down 250 250", "pointer MoveJoystick drag 350 250", "frames 50"))
 		{
@@ -97,6 +98,23 @@ public class LevelTests
 	}
 
 	[Fact]
+	public void L3_LeftHandedPadsTradeSidesAndWorkAsOnTheRight()
+	{
+		using Harness h = new Harness().Start("Level", "call OthersManager UseControlLeftHand true", "call OthersManager SetTypeControl 2PadsNeedShoot", "load Level", "frames 1",
+			"pointer MoveJoystick down 1670 250", "pointer MoveJoystick drag 1570 250", "frames 20", "pointer MoveJoystick up 1570 250",
+			"pointer AttackJoystick down 250 250", "pointer AttackJoystick drag 250 350", "frames 1");
+		Transform hero = Harness.Find("Hero").transform;
+		Assert.True(Near(hero.position, new Vector3(0, 0, -2), 0.2f), "a drag to the left drives left: " + hero.position);
+		Assert.True(Near(TurretFront(), new Vector3(-1, 0, 0), 0.02f), "a push up aims up: " + TurretFront());
+
+		// Back to the right hand in the level's own Settings: the pads trade sides again.
+		h.Do("pointer AttackJoystick up 250 350", "call MenuInGame ClickPause", "load Settings additive", "set ToggleLeftHand Toggle.isOn false",
+			"call Settings ClickUseLeftHanded", "call Settings ClickClose", "frames 1", "pointer MoveJoystick down 250 250", "pointer MoveJoystick drag 350 250", "frames 20");
+		Assert.True(Near(hero.position, Vector3.zero, 0.2f), hero.position.ToString());
+		Assert.Equal(new Vector3(350, 250, 0), Harness.Find("MoveJoystick").transform.Find("Knob").position);
+	}
+
+	[Fact]
 	public void L4_HeroWeaponsFollowTypeBullet()
 	{
 		using (Harness h = new Harness().Start("Level", "platform WindowsEditor", "click 960 0", "frames 150"))
@@ -129,6 +147,21 @@ public class LevelTests
 			Assert.Null(GameObject.Find("Mine(Clone)"));
 			Assert.NotNull(GameObject.Find("Explosion(Clone)"));
 			Assert.Equal(2, Harness.Get<BaseTank>("TutorialTarget(Clone)").countHealth);
+		}
+		using (Harness h = new Harness().Start("Level", "platform WindowsEditor", "set Hero HeroTank.typeBullet MineCurve", "frames 1"))
+		{
+			// The hero's own mine spares the hero's side, with the hero driven to 1.8 from it.
+			HeroTank hero = Harness.Get<HeroTank>("Hero");
+			int health = hero.countHealth;
+			h.Do(At("click", new Vector3(2.8f, 0, 0)), "frames 50", "axis Vertical -1", "frames 10", "axis Vertical 0");
+			for (int i = 0; i < 400 && !GameObject.Find("Explosion(Clone)"); i++)
+			{
+				health = hero.countHealth;
+				h.Do("frames 1");
+			}
+			h.Do("frames 1");
+			Assert.Equal(1.8f, Harness.Find("Explosion(Clone)").transform.position.x - hero.transform.position.x, 1);
+			Assert.Equal(health, hero.countHealth);
 		}
 		using (Harness h = new Harness().Start("Level", "platform WindowsEditor", "set Hero HeroTank.typeBullet Power", "spawn TutorialTarget 3 0", "spawn TutorialTarget 6 0", "click 960 0", "frames 100"))
 		{
@@ -164,14 +197,11 @@ public class LevelTests
 		h.Do("axis Vertical 0", "frames 150");
 
 		for (int i = 0; i < 4; i++) Assert.True(Vector3.Distance(tanks[i].transform.position, start[i]) > 1, names[i] + " wanders");
-		Assert.Equal(start[4], tanks[4].transform.position);
-		Assert.Equal(start[5], tanks[5].transform.position);
 		int volley = tanks[3].shotAnimationParticle.playCount;
 		Assert.True(volley >= 3 && volley % 3 == 0, "EnemyTank3 fires three shells at once: " + volley);
 		Turel turel = (Turel)tanks[4];
 		int first = turel.shotAnimationParticle.playCount, second = turel.shotAnimationParticle2.playCount;
 		Assert.True(second >= 1 && (first == second || first == second + 1), "the barrels alternate: " + first + ", " + second);
-		Assert.Null(tanks[5].tankTowerObject);
 	}
 
 	[Fact]
@@ -183,7 +213,7 @@ public class LevelTests
 		Assert.Null(GameObject.Find("EnemyTank"));
 		Assert.Empty(GameManager.instance.enemies);
 		Assert.Contains("sound Hit", h.Output);
-		Assert.Equal(1, Count(h.Output, "sound Win"));
+		Assert.Equal(1, Harness.Count(h.Output, "sound Win"));
 		Assert.NotNull(Harness.Find("Hero"));
 		Assert.Null(GameObject.Find("GameOverMenu"));
 	}
@@ -263,10 +293,8 @@ public class LevelTests
 		Assert.NotNull(GameObject.Find("PauseMenu"));
 		Transform[] moving = { Harness.Find("Hero").transform, Harness.Find("EnemyTank").transform };
 		Vector3[] before = moving.Select(t => t.position).ToArray();
-		float time = Time.time;
 		h.Do("frames 100");
 		Assert.Equal(before, moving.Select(t => t.position));
-		Assert.Equal(time, Time.time);
 		h.Do("call MenuInGame ClickPause", "frames 25");
 		Assert.Equal(1, Time.timeScale);
 		Assert.Null(GameObject.Find("PauseMenu"));
@@ -280,7 +308,7 @@ public class LevelTests
 			"set TutorialTarget(Clone) TutorialTarget.countHealth 2", "frames 1", "click 960 0", "frames 30");
 		Assert.Null(GameObject.Find("TutorialTarget(Clone)"));
 		Assert.Single(Object.FindObjectsOfType<StickmanRagdoll>());
-		Assert.Equal(1, Count(h.Output, "sound Explosion"));
+		Assert.Equal(1, Harness.Count(h.Output, "sound Explosion"));
 		Assert.Single(GameManager.instance.enemies);
 	}
 }

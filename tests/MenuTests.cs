@@ -1,6 +1,5 @@
 using System.Globalization;
 using System.IO;
-using System.Text.RegularExpressions;
 using SmartLocalization;
 using UnityEngine;
 using UnityEngine.UI;
@@ -11,12 +10,13 @@ using Xunit;
 /// </summary>
 public class MenuTests
 {
-	static int Count(string text, string line) => Regex.Matches(text, "^" + Regex.Escape(line) + "$", RegexOptions.Multiline).Count;
-
 	[Fact]
 	public void SettingsShowAndSaveTheChoicesAndCloseBackToTheMainMenu()
 	{
-		using Harness h = new Harness().Start("MainMenu", "load Settings additive", "call Settings ClickControlPadTap");
+		using Harness h = new Harness().Start("MainMenu");
+		// The main menu's Settings button hides the menu panel as it opens Settings.
+		Harness.Find("PanelMenu").SetActive(false);
+		h.Do("load Settings additive", "call Settings ClickControlPadTap");
 		Assert.Equal("PadTap", OthersManager.instance.info.typeControl);
 		Assert.Equal(1f, Harness.Get<Image>("Button1Icon").color.a);
 		Assert.Equal(50 / 255f, Harness.Get<Image>("Button4Back").color.a, 3);
@@ -33,7 +33,7 @@ public class MenuTests
 		h.Do("call Settings ClickClose", "frames 1");
 		Assert.Null(Harness.Find("Settings"));
 		Assert.True(Harness.Find("PanelMenu").activeInHierarchy);
-		Assert.Equal(3, Count(h.Output, "sound Button"));
+		Assert.Equal(3, Harness.Count(h.Output, "sound Button"));
 	}
 
 	[Fact]
@@ -105,18 +105,18 @@ public class MenuTests
 	public void GameMusicPlaysOnlyWhileMusicIsOnAndTheGameSoundsAreHeard()
 	{
 		using Harness h = new Harness().Start("MainMenu", "load Level", "frames 1");
-		Assert.Equal(1, Count(h.Output, "music MenuMusic"));
-		Assert.Equal(1, Count(h.Output, "music GameMusic"));
+		Assert.Equal(1, Harness.Count(h.Output, "music MenuMusic"));
+		Assert.Equal(1, Harness.Count(h.Output, "music GameMusic"));
 		Vector3 enemy = Camera.main.WorldToScreenPoint(Harness.Find("EnemyTank").transform.position);
 		h.Do("platform WindowsEditor", $"click {enemy.x.ToString(CultureInfo.InvariantCulture)} {enemy.y.ToString(CultureInfo.InvariantCulture)}", "frames 1");
-		Assert.Equal(1, Count(h.Output, "sound Shot"));
+		Assert.Equal(1, Harness.Count(h.Output, "sound Shot"));
 
 		h.Do("call SoundManager MuteMusic", "load Level", "frames 1");
-		Assert.Equal(1, Count(h.Output, "music GameMusic"));
+		Assert.Equal(1, Harness.Count(h.Output, "music GameMusic"));
 		Assert.False(SoundManager.instance.bgMusicSource.isPlaying);
 
 		h.Start("Level");
-		Assert.Equal(1, Count(h.Output, "music GameMusic"));
+		Assert.Equal(1, Harness.Count(h.Output, "music GameMusic"));
 		Assert.True(SoundManager.instance.bgMusicSource.mute);
 	}
 
@@ -124,8 +124,8 @@ public class MenuTests
 	public void MenuMusicRestartsOnlyWhenComingBackFromOtherMusic()
 	{
 		using Harness h = new Harness().Start("MainMenu", "load MainMenu", "frames 1");
-		Assert.Equal(1, Count(h.Output, "music MenuMusic"));
+		Assert.Equal(1, Harness.Count(h.Output, "music MenuMusic"));
 		h.Do("load Level", "frames 1", "load MainMenu", "frames 1");
-		Assert.Equal(2, Count(h.Output, "music MenuMusic"));
+		Assert.Equal(2, Harness.Count(h.Output, "music MenuMusic"));
 	}
 }

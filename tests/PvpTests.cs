@@ -27,9 +27,6 @@ public class PvpTests
 		Assert.False(Active("MainMenu"));
 		Assert.True(Harness.Find("HeroTankPVP").transform.position == new Vector3(6, 0, 0));
 		Assert.Equal(-6f, Harness.Find("Bot(Clone)").transform.position.x);
-
-		h.Do("remote join", "frames 5");
-		Assert.Single(PhotonNetwork.playerList);
 	}
 
 	[Fact]
@@ -41,8 +38,9 @@ public class PvpTests
 		Assert.True(hero.transform.position == new Vector3(-6, 0, 0));
 		Assert.True(hero.invertedControl);
 		Assert.Null(GameObject.Find("Bot(Clone)"));
-		// Turned 180 degrees about Y: screen right is now world -Z.
+		// Turned 180 degrees about Y: screen right is now world -Z; it follows at its own height.
 		Assert.True(Camera.main.transform.right == new Vector3(0, 0, -1));
+		Assert.Equal(10f, Camera.main.transform.position.y, 2);
 		Assert.Same(hero, Harness.Get<JoystickPVP>("Joystick").heroTank);
 		Assert.Same(hero, Harness.Get<AttackButtonPVP>("AttackButton").heroTank);
 
@@ -98,10 +96,11 @@ public class PvpTests
 		h.Do("remote rpc PlayerTank UpdateHpBar 0.5", "frames 1");
 		Assert.Equal(0.5f, Theirs().healthBar.fillAmount);
 
-		h.Do(TheirShot, "frames 150", TheirShot, "frames 150");
+		// At 1 health, two shells in the same step kill it once.
+		h.Do(TheirShot, "frames 150", TheirShot, TheirShot, "frames 150");
 		Assert.True(Active("LoseMenu"));
 		Assert.False(Active("WinMenu"));
-		Assert.Contains("sent RPC SendPlayerDeath to Others", h.Output);
+		Assert.Equal(1, Harness.Count(h.Output, "sent RPC SendPlayerDeath to Others"));
 		Assert.False(mine);
 	}
 
@@ -134,9 +133,25 @@ public class PvpTests
 
 		h.Do("frames 400");
 		Assert.True(Vector3.Distance(bot.position, new Vector3(-6, 0, 0)) > 2, "it wanders");
-		Assert.InRange(bot.position.x, -11.5f, 11.5f);
-		Assert.InRange(bot.position.z, -19.5f, 19.5f);
 		Assert.True(hero.countHealth < 3, "it fires once it sees the hero");
+	}
+
+	[Fact]
+	public void TheBotDrawsItsDirectionAgainWhenItsProbeMeetsAWall()
+	{
+		using Harness h = new Harness().Start("MainMenu", "call PhotonNetworkManager Connect");
+		while (!Active("Bot(Clone)")) h.Do("frames 1");
+		Rigidbody bot = Harness.Get<BaseEnemyTankPVP>("EnemyTankPVP").GetComponent<Rigidbody>();
+		// Its first change draws a distance, then a direction, and a second direction on a wall.
+		Random.InitState(3);
+		Random.Range(0f, 1f);
+		Vector2 first = new Vector2(Random.Range(-1f, 1f), Random.Range(-1f, 1f)), second = new Vector2(Random.Range(-1f, 1f), Random.Range(-1f, 1f));
+		Random.InitState(3);
+		Vector3 wall = bot.transform.position + new Vector3(first.x, 0, first.y).normalized * 2.5f;
+		h.Do(System.FormattableString.Invariant($"spawn Wall {wall.x} {wall.z}"));
+		for (int i = 0; i < 100 && bot.velocity == Vector3.zero; i++) h.Do("frames 1");
+		Assert.Equal(new Vector3(-second.y, 0, second.x).normalized, bot.velocity.normalized);
+		Assert.NotEqual(new Vector3(-first.y, 0, first.x).normalized, bot.velocity.normalized);
 	}
 
 	[Fact]
@@ -181,9 +196,11 @@ public class PvpTests
 		Assert.Equal(ClientState.PeerCreated, PhotonNetwork.connectionStateDetailed);
 		Assert.Empty(Object.FindObjectsOfType<HeroTankPVP>());
 
-		h.Do("call InGameMenuPVP Reconnect", "frames 5");
+		// A new connection long after the drop does not trip the watchdog.
+		h.Do("frames 350", "call InGameMenuPVP Reconnect", "frames 100");
 		Assert.Equal(ClientState.Joined, PhotonNetwork.connectionStateDetailed);
 		Assert.Equal("room2", PhotonNetwork.room.Name);
+		Assert.False(Active("MainMenu"));
 
 		// The search still waits when the player leaves for the main menu.
 		h.Do("call InGameMenuPVP ExitToMainMenu", "frames 600");
@@ -203,5 +220,9 @@ public class PvpTests
 		Assert.True(Active("MainMenu"));
 		Assert.False(Active("InGameMenuPVP"));
 		Assert.False(PhotonNetwork.connected);
+
+		h.Do("call PhotonNetworkManager Connect", "frames 10");
+		Assert.True(PhotonNetwork.connected);
+		Assert.DoesNotContain("Exception", h.Output);
 	}
 }

@@ -201,7 +201,8 @@ public static class PhotonNetwork
 	{
 		state = ClientState.ConnectingToMasterserver;
 		acksStopped = false;
-		Answer(() => { connected = true; state = ClientState.JoinedLobby; }, "OnJoinedLobby");
+		// The peer acknowledges the handshake as the connection is made.
+		Answer(() => { connected = true; state = ClientState.JoinedLobby; networkingPeer.LastSendAckTime = (int)(Time.realtimeSinceStartup * 1000); }, "OnJoinedLobby");
 		return true;
 	}
 

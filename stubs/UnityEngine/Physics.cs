@@ -157,6 +157,17 @@ namespace UnityEngine
 			return Vector3.Distance(p, q);
 		}
 
+		/// <summary>How far the boxes overlap along their shallowest axis.</summary>
+		static float Depth(Collider a, Collider b)
+		{
+			a.Bounds(out Vector3 amin, out Vector3 amax);
+			b.Bounds(out Vector3 bmin, out Vector3 bmax);
+			float depth = float.MaxValue;
+			for (int i = 0; i < 3; i++)
+				depth = Math.Min(depth, Math.Min(amax[i] - bmin[i], bmax[i] - amin[i]));
+			return depth;
+		}
+
 		static bool Collide(Collider a, Collider b) => !ignored[a.gameObject.layer & 31, b.gameObject.layer & 31];
 
 		internal static void Step(float dt)
@@ -174,14 +185,30 @@ namespace UnityEngine
 				for (int axis = 0; axis < 3; axis++)
 				{
 					if (delta[axis] == 0) continue;
-					var before = new HashSet<Collider>(blockers.Where(b => solid.Any(o => Collide(o, b) && Overlap(o, b, -1e-4f))));
-					Vector3 p = body.transform.position;
+					var before = new Dictionary<(Collider, Collider), float>();
+					foreach (Collider o in solid)
+						foreach (Collider b in blockers)
+							if (Collide(o, b) && Overlap(o, b, -1e-4f)) before[(o, b)] = Depth(o, b);
+					Vector3 start = body.transform.position, p = start;
 					p[axis] += delta[axis];
 					body.transform.position = p;
 					foreach (Collider o in solid)
 						foreach (Collider b in blockers)
 						{
-							if (before.Contains(b) || !Collide(o, b) || !Overlap(o, b, -1e-4f)) continue;
+							if (!Collide(o, b) || !Overlap(o, b, -1e-4f)) continue;
+							if (before.TryGetValue((o, b), out float depth))
+							{
+								// A blocker already overlapped (a hull turned into it): the body may slide
+								// along it or leave it, but not go deeper.
+								if (Depth(o, b) <= depth + 1e-4f) continue;
+								p = body.transform.position;
+								p[axis] = start[axis];
+								body.transform.position = p;
+								Vector3 stop = body.velocity;
+								stop[axis] = 0;
+								body.velocity = stop;
+								continue;
+							}
 							// Back the body off to where it just touches the blocker.
 							o.Bounds(out Vector3 omin, out Vector3 omax);
 							b.Bounds(out Vector3 bmin, out Vector3 bmax);
