@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 
 /// <summary>
-/// Loads a scene behind a loading screen of the given colour.
+/// Loads the scene in single mode; no loading screen is drawn, so the colour is not used.
 /// </summary>
 public class LoadingScreenManager : MonoBehaviour
 {

@@ -20,7 +20,7 @@ namespace Photon
 [AttributeUsage(AttributeTargets.Method)]
 public class PunRPC : Attribute { }
 
-public enum PhotonTargets { All, Others, MasterClient, AllBuffered, OthersBuffered, AllViaServer, AllBufferedViaServer }
+public enum PhotonTargets { All, Others }
 
 public enum ClientState { Uninitialized, PeerCreated, ConnectingToMasterserver, ConnectedToMaster, JoinedLobby, Joining, Joined, Leaving, Disconnecting, Disconnected }
 
@@ -67,7 +67,6 @@ public class PhotonStream
 public struct PhotonMessageInfo
 {
 	public double timestamp;
-	public PhotonPlayer sender;
 }
 
 public class NetworkingPeer
@@ -93,13 +92,11 @@ public class PhotonView : UnityEngine.MonoBehaviour
 	public void RPC(string methodName, PhotonTargets target, params object[] parameters)
 	{
 		Console.WriteLine(string.Join(" ", new[] { "sent RPC " + methodName + " to " + target }.Concat(parameters.Select(p => string.Format(CultureInfo.InvariantCulture, "{0}", p)))));
-		bool here = target == PhotonTargets.All || target == PhotonTargets.AllBuffered || target == PhotonTargets.AllViaServer || target == PhotonTargets.AllBufferedViaServer
-			|| target == PhotonTargets.MasterClient && PhotonNetwork.isMasterClient;
-		if (here) Execute(methodName, parameters, PhotonNetwork.player);
+		if (target == PhotonTargets.All) Execute(methodName, parameters);
 	}
 
 	/// <summary>Runs a [PunRPC] method of this view's scripts, converting the arguments to its parameters.</summary>
-	internal void Execute(string methodName, object[] parameters, PhotonPlayer sender)
+	internal void Execute(string methodName, object[] parameters)
 	{
 		foreach (UnityEngine.MonoBehaviour m in gameObject.components.OfType<UnityEngine.MonoBehaviour>().ToArray())
 		{
@@ -108,7 +105,7 @@ public class PhotonView : UnityEngine.MonoBehaviour
 			var types = method.GetParameters().Select(p => p.ParameterType).ToArray();
 			object[] args = new object[types.Length];
 			for (int i = 0; i < types.Length; i++)
-				args[i] = types[i] == typeof(PhotonMessageInfo) ? new PhotonMessageInfo { timestamp = PhotonNetwork.time, sender = sender }
+				args[i] = types[i] == typeof(PhotonMessageInfo) ? new PhotonMessageInfo { timestamp = PhotonNetwork.time }
 					: types[i].IsInstanceOfType(parameters[i]) ? parameters[i]
 					: Convert.ChangeType(parameters[i], types[i], CultureInfo.InvariantCulture);
 			Engine.Invoke(m, method, args);
@@ -189,7 +186,7 @@ public static class PhotonNetwork
 			if (view.isMine) stream = new PhotonStream(true);
 			else if (remote != null && view.ownerId == remote.ID && view.remotePosition.HasValue) stream = new PhotonStream(false, view.remotePosition.Value, view.remoteRotation);
 			else continue;
-			PhotonMessageInfo info = new PhotonMessageInfo { timestamp = time, sender = view.isMine ? player : remote };
+			PhotonMessageInfo info = new PhotonMessageInfo { timestamp = time };
 			Engine.SendMessage(view.gameObject, "OnPhotonSerializeView", stream, info);
 		}
 	}
@@ -345,7 +342,7 @@ public static class RemotePlayer
 	public static void RPC(string objectName, string method, params object[] args)
 	{
 		PhotonView view = Find(objectName) ?? throw new ArgumentException("No view of the other player named " + objectName);
-		view.Execute(method, args, PhotonNetwork.remote);
+		view.Execute(method, args);
 	}
 
 	/// <summary>Their serialized pose; the first one of a Resources prefab instantiates it as theirs.</summary>

@@ -62,8 +62,6 @@ namespace UnityEngine
 		public string tag { get; set; } = "Untagged";
 		public int layer { get; set; }
 
-		public GameObject() : this("New Game Object") { }
-
 		/// <summary>With typeof(RectTransform) among the types the object is a UI element.</summary>
 		public GameObject(string name, params Type[] types)
 		{
@@ -88,10 +86,7 @@ namespace UnityEngine
 			if (value) Engine.Activated(this);
 		}
 
-		public bool CompareTag(string t) => tag == t;
-
 		public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
-		public Component GetComponent(Type type) => components.FirstOrDefault(type.IsInstanceOfType);
 		public T[] GetComponents<T>() => components.OfType<T>().ToArray();
 		public T GetComponentInChildren<T>() => GetComponentsInChildren<T>().FirstOrDefault();
 		public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
@@ -133,10 +128,8 @@ namespace UnityEngine
 
 		public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
 		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
-		public void StopAllCoroutines() => Engine.StopCoroutines(this);
 		public void Invoke(string methodName, float time) => Engine.AddInvoke(this, methodName, time);
 		public void CancelInvoke(string methodName) => Engine.CancelInvoke(this, methodName);
-		public void CancelInvoke() => Engine.CancelInvoke(this, null);
 	}
 
 	public class YieldInstruction { }
@@ -206,7 +199,6 @@ namespace UnityEngine
 		public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
 		public Vector3 lossyScale => parentTransform == null ? localScl : Vector3.Scale(parentTransform.lossyScale, localScl);
 		public Vector3 right => rotation * Vector3.right;
-		public Vector3 up => rotation * Vector3.up;
 		public Vector3 forward => rotation * Vector3.forward;
 
 		public Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(lossyScale, p);
@@ -219,7 +211,6 @@ namespace UnityEngine
 		}
 
 		public void Rotate(float x, float y, float z) => localRot = localRot * Quaternion.Euler(x, y, z);
-		public void Rotate(Vector3 eulers) => Rotate(eulers.x, eulers.y, eulers.z);
 
 		public Transform Find(string childName) => children.FirstOrDefault(c => c.name == childName);
 		public int childCount => children.Count;
@@ -249,7 +240,6 @@ namespace UnityEngine
 		public static void SetLayerName(int layer, string name) => names[layer] = name;
 		public static int NameToLayer(string name) => Array.IndexOf(names, name);
 		public static string LayerToName(int layer) => layer >= 0 && layer < 32 ? names[layer] ?? "" : "";
-		public static int GetMask(params string[] layers) => layers.Aggregate(0, (m, n) => m | 1 << NameToLayer(n));
 		public static implicit operator int(LayerMask m) => m.value;
 		public static implicit operator LayerMask(int v) => new LayerMask { value = v };
 	}

@@ -279,11 +279,6 @@ namespace UnityEngine
 			return c;
 		}
 
-		internal static void StopCoroutines(MonoBehaviour owner)
-		{
-			foreach (Coroutine c in coroutines.Where(c => c.owner == (object)owner)) c.done = true;
-		}
-
 		static void Step(Coroutine c)
 		{
 			c.steppedFrame = frameCount;
@@ -319,7 +314,7 @@ namespace UnityEngine
 		internal static void AddInvoke(MonoBehaviour owner, string method, float time) => invokes.Add((owner, method, Time.time + time));
 
 		internal static void CancelInvoke(MonoBehaviour owner, string method) =>
-			invokes.RemoveAll(i => i.owner == (object)owner && (method == null || i.method == method));
+			invokes.RemoveAll(i => i.owner == (object)owner && i.method == method);
 
 		static void RunInvokes()
 		{

@@ -7,22 +7,13 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum ForceMode { Force, Impulse, VelocityChange, Acceleration }
-
 	public class Rigidbody : Component
 	{
 		public Vector3 velocity;
 		public bool isKinematic;
-		public float mass = 1;
 		internal Vector3 force;
 
-		public void AddForce(Vector3 f) => AddForce(f, ForceMode.Force);
-
-		public void AddForce(Vector3 f, ForceMode mode)
-		{
-			if (mode == ForceMode.Impulse || mode == ForceMode.VelocityChange) velocity += mode == ForceMode.Impulse ? f / mass : f;
-			else force += mode == ForceMode.Force ? f / mass : f;
-		}
+		public void AddForce(Vector3 f) => force += f;
 	}
 
 	public abstract class Collider : Component
@@ -94,17 +85,12 @@ namespace UnityEngine
 	public class Collision
 	{
 		public Collider collider;
-		public Rigidbody rigidbody;
 		public GameObject gameObject => collider.gameObject;
-		public Transform transform => collider.transform;
 		public ContactPoint[] contacts;
 	}
 
 	public struct RaycastHit
 	{
-		public Vector3 point;
-		public Vector3 normal;
-		public float distance;
 		public Collider collider;
 		/// <summary>The hit body's transform, else the collider's.</summary>
 		public Transform transform => collider == null ? null : collider.attachedRigidbody ? collider.attachedRigidbody.transform : collider.transform;
@@ -276,7 +262,7 @@ namespace UnityEngine
 				if (pull < best) { best = pull; n[i] = -1; normal = n; }
 			}
 			Vector3 point = (smin + smax + omin + omax) / 4;
-			return new Collision { collider = other, rigidbody = other.attachedRigidbody, contacts = new[] { new ContactPoint { point = point, normal = normal } } };
+			return new Collision { collider = other, contacts = new[] { new ContactPoint { point = point, normal = normal } } };
 		}
 
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float maxDistance) =>
@@ -292,17 +278,16 @@ namespace UnityEngine
 			foreach (Collider c in Live())
 			{
 				if (c.isTrigger || (layerMask & 1 << c.gameObject.layer) == 0) continue;
-				if (!Enter(c, origin, d, out float t, out Vector3 normal) || t > nearest) continue;
+				if (!Enter(c, origin, d, out float t) || t > nearest) continue;
 				nearest = t;
-				hit = new RaycastHit { collider = c, distance = t, point = origin + d * t, normal = normal };
+				hit = new RaycastHit { collider = c };
 			}
 			return hit.collider != null;
 		}
 
-		static bool Enter(Collider c, Vector3 o, Vector3 d, out float t, out Vector3 normal)
+		static bool Enter(Collider c, Vector3 o, Vector3 d, out float t)
 		{
 			t = 0;
-			normal = Vector3.zero;
 			if (c is SphereCollider s)
 			{
 				Vector3 centre = s.transform.TransformPoint(s.center);
@@ -312,12 +297,10 @@ namespace UnityEngine
 				float b = Vector3.Dot(oc, d), disc = b * b - (oc.sqrMagnitude - r * r);
 				if (disc < 0) return false;
 				t = -b - (float)Math.Sqrt(disc);
-				normal = (o + d * t - centre).normalized;
 				return t > 0;
 			}
 			c.Bounds(out Vector3 min, out Vector3 max);
 			float tmin = float.MinValue, tmax = float.MaxValue;
-			int enterAxis = 0;
 			for (int i = 0; i < 3; i++)
 			{
 				if (Math.Abs(d[i]) < 1e-8f)
@@ -327,12 +310,11 @@ namespace UnityEngine
 				}
 				float t1 = (min[i] - o[i]) / d[i], t2 = (max[i] - o[i]) / d[i];
 				if (t1 > t2) { float x = t1; t1 = t2; t2 = x; }
-				if (t1 > tmin) { tmin = t1; enterAxis = i; }
+				tmin = Math.Max(tmin, t1);
 				tmax = Math.Min(tmax, t2);
 			}
 			if (tmin > tmax || tmin <= 0) return false;
 			t = tmin;
-			normal[enterAxis] = d[enterAxis] > 0 ? -1 : 1;
 			return true;
 		}
 

@@ -129,9 +129,8 @@ namespace UnityEngine
 
 	public class ParticleSystem : Component
 	{
-		public bool isPlaying { get; private set; }
 		public int playCount { get; private set; }
-		public void Play() { isPlaying = true; playCount++; }
+		public void Play() { playCount++; }
 		public void Clear() { }
 	}
 
@@ -153,7 +152,6 @@ namespace UnityEngine
 		/// <summary>Host: what Load returns for this name.</summary>
 		public static void Register(string name, Object asset) => assets[name] = asset;
 		public static Object Load(string name) => assets.TryGetValue(name, out Object o) ? o : null;
-		public static T Load<T>(string name) where T : Object => Load(name) as T;
 		internal static void Clear() => assets.Clear();
 	}
 }
@@ -162,7 +160,7 @@ namespace UnityEngine.SceneManagement
 {
 	public enum LoadSceneMode { Single, Additive }
 
-	public class AsyncOperation { public bool isDone => true; }
+	public class AsyncOperation { }
 
 	/// <summary>Loads and unloads at the end of the frame the scenes the host registered.</summary>
 	public static class SceneManager

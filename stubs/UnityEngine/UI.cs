@@ -46,7 +46,7 @@ namespace UnityEngine.UI
 
 namespace UnityEngine.EventSystems
 {
-	public enum EventTriggerType { PointerEnter, PointerExit, PointerDown, PointerUp, PointerClick, Drag, Drop }
+	public enum EventTriggerType { PointerDown, PointerUp, Drag }
 
 	public class BaseEventData { }
 
@@ -65,7 +65,7 @@ namespace UnityEngine.EventSystems
 
 		public class Entry
 		{
-			public EventTriggerType eventID = EventTriggerType.PointerClick;
+			public EventTriggerType eventID;
 			public TriggerEvent callback = new TriggerEvent();
 		}
 
