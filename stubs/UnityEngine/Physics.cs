@@ -182,23 +182,21 @@ namespace UnityEngine
 						foreach (Collider b in blockers)
 						{
 							if (!Collide(o, b) || !Overlap(o, b, -1e-4f)) continue;
+							float shift;
 							if (before.TryGetValue((o, b), out float depth))
 							{
 								// A blocker already overlapped (a hull turned into it): the body may slide
 								// along it or leave it, but not go deeper.
 								if (Depth(o, b) <= depth + 1e-4f) continue;
-								p = body.transform.position;
-								p[axis] = start[axis];
-								body.transform.position = p;
-								Vector3 stop = body.velocity;
-								stop[axis] = 0;
-								body.velocity = stop;
-								continue;
+								shift = start[axis] - body.transform.position[axis];
 							}
-							// Back the body off to where it just touches the blocker.
-							o.Bounds(out Vector3 omin, out Vector3 omax);
-							b.Bounds(out Vector3 bmin, out Vector3 bmax);
-							float shift = delta[axis] > 0 ? bmin[axis] - omax[axis] : bmax[axis] - omin[axis];
+							else
+							{
+								// Back the body off to where it just touches the blocker.
+								o.Bounds(out Vector3 omin, out Vector3 omax);
+								b.Bounds(out Vector3 bmin, out Vector3 bmax);
+								shift = delta[axis] > 0 ? bmin[axis] - omax[axis] : bmax[axis] - omin[axis];
+							}
 							p = body.transform.position;
 							p[axis] += shift;
 							body.transform.position = p;
