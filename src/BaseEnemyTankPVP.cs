@@ -162,9 +162,9 @@ public class BaseEnemyTankPVP : BaseTankPVP
 
         //проверка на стену
         RaycastHit hit;
-        // The probe starts one step ahead along the chosen direction and looks 3 units further. On
-        // a wall the direction is redrawn once, and the new draw is not checked.
-        if (Physics.Raycast(transform.position + new Vector3(temp.x, 0, temp.y), new Vector3(temp.x, 0, temp.y), out hit, 3))
+        // The probe starts one step ahead along MoveTo's drive, (-y, 0, x) of the draw, and looks 3
+        // units further. On a wall the direction is redrawn once, and the new draw is not checked.
+        if (Physics.Raycast(transform.position + new Vector3(-temp.y, 0, temp.x), new Vector3(-temp.y, 0, temp.x), out hit, 3))
         {
             if (hit.transform.tag == "Wall")
             {

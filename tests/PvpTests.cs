@@ -147,7 +147,7 @@ public class PvpTests
 		Random.Range(0f, 1f);
 		Vector2 first = new Vector2(Random.Range(-1f, 1f), Random.Range(-1f, 1f)), second = new Vector2(Random.Range(-1f, 1f), Random.Range(-1f, 1f));
 		Random.InitState(3);
-		Vector3 wall = bot.transform.position + new Vector3(first.x, 0, first.y).normalized * 2.5f;
+		Vector3 wall = bot.transform.position + new Vector3(-first.y, 0, first.x).normalized * 2.5f;
 		h.Do(System.FormattableString.Invariant($"spawn Wall {wall.x} {wall.z}"));
 		for (int i = 0; i < 100 && bot.velocity == Vector3.zero; i++) h.Do("frames 1");
 		Assert.Equal(new Vector3(-second.y, 0, second.x).normalized, bot.velocity.normalized);
