@@ -26,8 +26,8 @@ public class AttackJoystickAutoShoot : AttackJoystick
 	public override void TouchMoved(PointerEventData data, Vector2 axis)
 	{
         base.TouchMoved(data, axis);
-        // lastPos holds the joystick axis, which is at most 1 long, not a pixel offset.
-        lastPos = axis;
+        // lastPos holds the knob's offset in pixels, as the base class aims with it.
+        lastPos = centerJoystick.rectTransform.localPosition;
 	}
 
 	//=======================================

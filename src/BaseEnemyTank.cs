@@ -51,11 +51,11 @@ public class BaseEnemyTank : BaseTank
 		{
 			RaycastHit hit;
 
-			// Both rays are flattened to the ground plane. If the first hits anything, the second
-			// is skipped, so a wall in front of checkHit1 gives false.
+			// Both rays are flattened to the ground plane. The second is cast when the first does
+			// not reach the hero, so a wall in front of checkHit1 alone does not hide it.
 			Vector3 dir1 = new Vector3(GameManager.hero.checkHit1.position.x - spawnerBulletTransform.position.x, 0, GameManager.hero.checkHit1.position.z - spawnerBulletTransform.position.z);
 			Vector3 dir2 = new Vector3(GameManager.hero.checkHit2.position.x - spawnerBulletTransform.position.x, 0, GameManager.hero.checkHit2.position.z - spawnerBulletTransform.position.z);
-			if (Physics.Raycast(spawnerBulletTransform.position, dir1, out hit, 100.0f, maskWithoutEnemy) || Physics.Raycast(spawnerBulletTransform.position, dir2, out hit, 100.0f, maskWithoutEnemy))
+			if (Physics.Raycast(spawnerBulletTransform.position, dir1, out hit, 100.0f, maskWithoutEnemy) && hit.transform.tag == "Hero" || Physics.Raycast(spawnerBulletTransform.position, dir2, out hit, 100.0f, maskWithoutEnemy))
 			{
 				if (hit.transform.tag == "Hero")
 				{

@@ -96,11 +96,11 @@ public class BaseEnemyTankPVP : BaseTankPVP
 
             RaycastHit hit;
             // Both rays lie in the horizontal plane (y is zeroed) and reach 100 units. The second
-            // ray is cast only when the first hits nothing, so a first ray stopped by a wall gives
-            // false.
+            // ray is cast only when the first does not reach the hero, so a first ray stopped by a
+            // wall does not hide it.
             Vector3 direction = new Vector3(target.checkHit1.position.x - spawnerBulletTransform.position.x, 0, target.checkHit1.position.z - spawnerBulletTransform.position.z);
             Vector3 direction2 = new Vector3(target.checkHit2.position.x - spawnerBulletTransform.position.x, 0, target.checkHit2.position.z - spawnerBulletTransform.position.z);
-            bool isHit = Physics.Raycast(spawnerBulletTransform.position, direction, out hit, 100, maskWithoutEnemy);
+            bool isHit = Physics.Raycast(spawnerBulletTransform.position, direction, out hit, 100, maskWithoutEnemy) && hit.transform.tag == "Hero";
             bool isHit2 = !isHit && Physics.Raycast(spawnerBulletTransform.position, direction2, out hit, 100, maskWithoutEnemy);
             if (isHit || isHit2)
             {
@@ -132,10 +132,10 @@ public class BaseEnemyTankPVP : BaseTankPVP
          return;
         }
 
-        // A new direction is chosen when the tank is slower than moveForce (for example at spawn
+        // A new direction is chosen when the tank is below 60% of moveForce (for example at spawn
         // or when blocked) or has driven past the random distance. isSleepMove stops the tank and
         // prevents another Invoke until ChangeDirection runs.
-        if (rigBody.velocity.magnitude < moveForce || Vector3.Distance(startPosAfterChangeMove,transform.position)>distanceForChangeDirection)
+        if (rigBody.velocity.magnitude < moveForce * 0.6 || Vector3.Distance(startPosAfterChangeMove,transform.position)>distanceForChangeDirection)
         {
                 isSleepMove = true;
                 Invoke("ChangeDirection", delayMoveDuration);
@@ -155,9 +155,8 @@ public class BaseEnemyTankPVP : BaseTankPVP
         // With the defaults this is between 2 and 3 units.
         distanceForChangeDirection = Random.Range(minMoveDistanceForChangeDirection, maxMoveDistanceForChangeDirection);
 
-        // Each component lies in [-1, 1] and the vector is not normalized, so speed ranges up to
-        // about 1.41 × moveForce. A vector shorter than 1 gives a velocity below moveForce, which
-        // triggers another change.
+        // Each component lies in [-1, 1]; the drive is normalized, so the tank moves at moveForce
+        // whatever the draw's length.
         Vector2 temp = new Vector2(Random.Range(-1f, 1f), Random.Range(-1f, 1f));
 
         //проверка на стену
@@ -172,7 +171,7 @@ public class BaseEnemyTankPVP : BaseTankPVP
             }
         }
 
-        MoveTo(temp);
+        MoveTo(temp.normalized);
     }
 
 }

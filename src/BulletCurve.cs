@@ -62,7 +62,14 @@ public class BulletCurve : BaseBullet
 		if (collision.gameObject.tag == "Enemy" || collision.gameObject.tag == "Hero")
 		{
 			BaseTank tank = collision.gameObject.GetComponent<BaseTank>();
-			tank.TakeDamage(damage, this);
+			if (tank != null)
+			{
+				tank.TakeDamage(damage, this);
+			}
+			else
+			{
+				collision.gameObject.GetComponent<BaseTankPVP>().TakeDamage(damage, null);
+			}
 			EndMoveToPosition();
 		}
 		else if (collision.gameObject.tag == "Ground")

@@ -41,8 +41,8 @@ public class EnemyTank : BaseTank {
 		if (target) {
 			RaycastHit hit;
 			// Casts toward two hero points flattened to the ground plane, so a partly covered hero
-			// can still be seen; the first hit is used unless it misses.
-			if (Physics.Raycast (spawnerBulletTransform.position, new Vector3 (target.checkHit1.position.x - spawnerBulletTransform.position.x, 0, target.checkHit1.position.z - spawnerBulletTransform.position.z), out hit, 100f, maskWithoutEnemy)
+			// can still be seen; the second ray is cast when the first does not reach the hero.
+			if (Physics.Raycast (spawnerBulletTransform.position, new Vector3 (target.checkHit1.position.x - spawnerBulletTransform.position.x, 0, target.checkHit1.position.z - spawnerBulletTransform.position.z), out hit, 100f, maskWithoutEnemy) && hit.transform.tag == "Hero"
 				|| Physics.Raycast (spawnerBulletTransform.position, new Vector3 (target.checkHit2.position.x - spawnerBulletTransform.position.x, 0, target.checkHit2.position.z - spawnerBulletTransform.position.z), out hit, 100f, maskWithoutEnemy))
 			{
 				// Only fires when the first thing hit is the hero, not a wall in between.

@@ -28,7 +28,6 @@ public class PhotonNetworkManager : Photon.MonoBehaviour
 
     private void Awake()
     {
-        instance = this;
         if (instance != null && instance != this)
         {
             Destroy(this.gameObject);

@@ -205,6 +205,15 @@ public class LevelTests
 	}
 
 	[Fact]
+	public void L5_EnemiesFireAtAHeroThatAWallHalfHides()
+	{
+		// Each ray to the hero's first check point meets a wall; the second reaches the hero.
+		using Harness h = new Harness().Start("Level", "spawn Turel -6 0", "spawn EnemyTank 6 0", "set EnemyTank(Clone) EnemyTank.moveForce 0",
+			"spawn Wall -2.5 0.6", "spawn Wall 2.5 0.6", "frames 110");
+		Assert.All(new[] { "Turel(Clone)", "EnemyTank(Clone)" }, n => Assert.Equal(1, Harness.Get<BaseTank>(n).shotAnimationParticle.playCount));
+	}
+
+	[Fact]
 	public void L6_TheLastEnemysDeathWinsTheLevel()
 	{
 		using Harness h = new Harness().Start("Level", "frames 1");

@@ -27,6 +27,11 @@ public class PvpTests
 		Assert.False(Active("MainMenu"));
 		Assert.True(Harness.Find("HeroTankPVP").transform.position == new Vector3(6, 0, 0));
 		Assert.Equal(-6f, Harness.Find("Bot(Clone)").transform.position.x);
+
+		// The first scene loaded again: its new manager goes, the match's manager stays.
+		h.Do("load Boot", "frames 1");
+		Assert.Single(Object.FindObjectsOfType<PhotonNetworkManager>());
+		Assert.True(PhotonNetworkManager.instance.vsBot);
 	}
 
 	[Fact]
@@ -107,7 +112,8 @@ public class PvpTests
 	[Fact]
 	public void AgainstTheBotNoHpBarIsSentAndTheBotsDeathWins()
 	{
-		using Harness h = new Harness().Start("MainMenu", "call PhotonNetworkManager Connect", "frames 520");
+		// The bot is held where it spawned, in the hero's line of fire.
+		using Harness h = new Harness().Start("MainMenu", "call PhotonNetworkManager Connect", "frames 520", "set EnemyTankPVP BaseEnemyTankPVP.moveForce 0");
 		for (int i = 0; i < 4; i++) h.Do("pointer AttackButton down 960 1000", "frames 26");
 		h.Do("frames 150");
 		Assert.False(Active("Bot(Clone)"));
@@ -131,9 +137,21 @@ public class PvpTests
 		// Its turret, whose front is its -X, is turned to the hero along +X.
 		Assert.InRange(botTank.tankTowerObject.transform.eulerAngles.y, 175f, 185f);
 
-		h.Do("frames 400");
+		int atSpeed = 0;
+		for (int i = 0; i < 400; i++, h.Do("frames 1"))
+			if (Mathf.Abs(bot.GetComponent<Rigidbody>().velocity.magnitude - botTank.moveForce) < 0.01f) atSpeed++;
+		Assert.True(atSpeed > 200, "it drives at moveForce most of the time, whatever its draw's length: " + atSpeed);
 		Assert.True(Vector3.Distance(bot.position, new Vector3(-6, 0, 0)) > 2, "it wanders");
 		Assert.True(hero.countHealth < 3, "it fires once it sees the hero");
+	}
+
+	[Fact]
+	public void TheBotFiresAtAHeroThatAWallHalfHides()
+	{
+		// Held still, its ray to the hero's first check point meets the wall; the second reaches the hero.
+		using Harness h = new Harness().Start("MainMenu", "call PhotonNetworkManager Connect", "frames 520",
+			"set EnemyTankPVP BaseEnemyTankPVP.moveForce 0", "spawn Wall 3.5 0.6", "frames 100");
+		Assert.True(Harness.Get<BaseEnemyTankPVP>("EnemyTankPVP").shotAnimationParticle.playCount > 0);
 	}
 
 	[Fact]
@@ -150,8 +168,8 @@ public class PvpTests
 		Vector3 wall = bot.transform.position + new Vector3(-first.y, 0, first.x).normalized * 2.5f;
 		h.Do(System.FormattableString.Invariant($"spawn Wall {wall.x} {wall.z}"));
 		for (int i = 0; i < 100 && bot.velocity == Vector3.zero; i++) h.Do("frames 1");
-		Assert.Equal(new Vector3(-second.y, 0, second.x).normalized, bot.velocity.normalized);
-		Assert.NotEqual(new Vector3(-first.y, 0, first.x).normalized, bot.velocity.normalized);
+		Assert.True(new Vector3(-second.y, 0, second.x).normalized == bot.velocity.normalized);
+		Assert.True(new Vector3(-first.y, 0, first.x).normalized != bot.velocity.normalized);
 	}
 
 	[Fact]
