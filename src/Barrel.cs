@@ -3,6 +3,7 @@ using UnityEngine;
 public class Barrel : MonoBehaviour, ExplosionListener
 {
 	public GameObject explosionPrefab;
+	private bool isExploded;
 
 	private void Start()
 	{
@@ -31,6 +32,10 @@ public class Barrel : MonoBehaviour, ExplosionListener
 
 	private void Boom()
 	{
+		// A second hit before the destroy at the frame's end sets off no second explosion.
+		if (isExploded)
+			return;
+		isExploded = true;
 		// The explosion is placed at the barrel's position with no rotation, and the barrel is
 		// destroyed in the same call.
 		Instantiate(explosionPrefab, transform.position, Quaternion.identity);

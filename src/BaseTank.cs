@@ -218,7 +218,8 @@ public class BaseTank : MonoBehaviour, ExplosionListener {
 			GameObject effect = Instantiate(effectPrefab, transform.position, effectPrefab.transform.rotation);
 			// Keeps the effect at the prefab's own height rather than the tank's.
 			effect.transform.position = new Vector3 (effect.transform.position.x, effectPrefab.transform.position.y, effect.transform.position.z);
-			SoundManager.instance.PlaySound(GameManager.instance.explode, 1f);
+			if (SoundManager.instance)
+				SoundManager.instance.PlaySound(GameManager.instance.explode, 1f);
 			Destroy(effect, 2f);
 		}
 	}

@@ -60,7 +60,9 @@ public class HeroTankPVP : BaseTankPVP
 
     void Awake()
     {
-
+        // A remote copy rests where it was spawned until its first state arrives.
+        correctPlayerPos = transform.position;
+        correctPlayerRot = transform.rotation;
     }
 
     protected override void StartInit()
