@@ -13,8 +13,6 @@ public class AimAttack : MonoBehaviour
 
     public LayerMask maskEnemyTanksLayer;
 
-    private int countUpdates;
-
     private void Start()
     {
         heroTank = FindObjectOfType<HeroTank>();
@@ -32,10 +30,6 @@ public class AimAttack : MonoBehaviour
     //=======================================
     private void Update()
     {
-        // The counter is reset right away, so it always stays at zero.
-        ++countUpdates;
-        countUpdates = 0;
-
         if (heroTank)
         {
             // Vector3.zero means no target. An enemy standing exactly at the world origin would be

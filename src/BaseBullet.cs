@@ -51,8 +51,7 @@ public class BaseBullet : MonoBehaviour
 		// non-zero direction.
 		if (dir != Vector3.zero)
 		{
-			Quaternion rotation = Quaternion.LookRotation(dir);
-			transform.localRotation = rotation;
+			transform.localRotation = Quaternion.LookRotation(dir);
 		}
 		prevPosition = transform.position;
 	}

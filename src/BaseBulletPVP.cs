@@ -97,8 +97,7 @@ public class BaseBulletPVP : MonoBehaviour
         Vector3 vec = transform.position - prevPosition;
         if (vec != Vector3.zero)
         {
-            Quaternion wantedRotation = Quaternion.LookRotation(vec);
-            transform.localRotation = wantedRotation;
+            transform.localRotation = Quaternion.LookRotation(vec);
         }
         prevPosition = transform.position;
     }

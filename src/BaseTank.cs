@@ -187,7 +187,7 @@ public class BaseTank : MonoBehaviour, ExplosionListener {
         }
 
 		if (isHero && GameManager.instance)
-			GameManager.instance.RefreshHealthBar((float)countHealth/(float)maxCountHealth * 100);
+			GameManager.instance.RefreshHealthBar((float)countHealth/maxCountHealth * 100);
 
         if (countHealth <= 0)
 		{

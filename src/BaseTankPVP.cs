@@ -361,7 +361,7 @@ public class BaseTankPVP : Photon.MonoBehaviour, ExplosionListener
 
 
             // For example, 2 of 3 health gives a fill of 0.667.
-            healthBar.fillAmount = (float)countHealth / (float)maxCountHealth;
+            healthBar.fillAmount = (float)countHealth / maxCountHealth;
             // In a match against the bot, nothing is sent over the network.
             if (!PhotonNetworkManager.instance.vsBot)
                 photonView.RPC("UpdateHpBar", PhotonTargets.Others, healthBar.fillAmount);
@@ -409,7 +409,7 @@ public class BaseTankPVP : Photon.MonoBehaviour, ExplosionListener
 
             if (deadEffect)
             {
-                GameObject effectObj = Instantiate(deadEffect, transform.position, deadEffect.transform.rotation) as GameObject;
+                GameObject effectObj = Instantiate(deadEffect, transform.position, deadEffect.transform.rotation);
 
                 // The effect keeps the prefab's own height rather than the tank's.
                 effectObj.transform.position = new Vector3(effectObj.transform.position.x,deadEffect.transform.position.y, effectObj.transform.position.z);
@@ -446,7 +446,7 @@ public class BaseTankPVP : Photon.MonoBehaviour, ExplosionListener
         if (photonView.isMine)
         {
             //пули
-            BaseBulletPVP bullet = Instantiate(bulletPrefab, spawnerBulletTransform.position, spawnerBulletTransform.rotation) as BaseBulletPVP;
+            BaseBulletPVP bullet = Instantiate(bulletPrefab, spawnerBulletTransform.position, spawnerBulletTransform.rotation);
             // Layers and trails must be set before Shoot.
             bullet.SetLayerIgnore(layer, isHero);
             bullet.Shoot(position);

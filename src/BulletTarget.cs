@@ -82,8 +82,7 @@ public class BulletTarget : BaseBullet
 		while (t < 1f)
 		{
 			t += Time.deltaTime / timeToMove;
-			Vector3 nextPos = Vector3.Lerp(currentPos, position, t);
-			transform.position = nextPos;
+			transform.position = Vector3.Lerp(currentPos, position, t);
 			yield return null;
 		}
 		// When the move finishes, the bullet starts homing on the hero.

@@ -91,7 +91,7 @@ public class HeroTank : BaseTank {
 	public Vector3 ConvertToWorldPosition(Vector2 screenPosition)
 	{
 		Ray ray = Camera.main.ScreenPointToRay (screenPosition);
-		Plane plane = new Plane (new Vector3(0,1,0), Vector3.zero);
+		Plane plane = new Plane (Vector3.up, Vector3.zero);
 		float distance;
 		// If the ray runs parallel to the plane, distance is 0 and the camera point is returned.
 		plane.Raycast (ray, out distance);

@@ -131,7 +131,7 @@ public class HeroTankPVP : BaseTankPVP
             if (!OthersManager.IsTouchControl())
             {
                 if (Input.GetMouseButtonDown(0))
-                    CalculateAngleTower((Vector2)Input.mousePosition, false, true);
+                    CalculateAngleTower(Input.mousePosition, false, true);
             }
             base.Update();
         }

@@ -7,7 +7,6 @@ public class StickmanRagdoll : MonoBehaviour
 		Rigidbody[] rigidbodies = GetComponentsInChildren<Rigidbody>();
 		int minForce = 300;
 		int maxForce = 400;
-		float time = 2f;
 		Vector3 randomHorizontal = new Vector3(Random.Range(-100, 100), Random.Range(-100, 100), Random.Range(-100, 100));
 		randomHorizontal.Normalize();
 		foreach (Rigidbody rig in rigidbodies)
