@@ -69,16 +69,16 @@ public class AimAttack : MonoBehaviour
                 }
             }
 
-            Vector3 targetPostion = targetPositionWithRayCast;
+            Vector3 targetPosition = targetPositionWithRayCast;
             // With no target, the aim point is one unit along the hero's negative right axis.
-            if (targetPostion == Vector3.zero)
+            if (targetPosition == Vector3.zero)
             {
-                targetPostion = heroTank.transform.position - heroTank.transform.right;
+                targetPosition = heroTank.transform.position - heroTank.transform.right;
             }
 
             // The aim is passed as a screen point because CalculateAngleTower takes screen
             // coordinates. false turns the turret without firing.
-            Vector2 screenPosition = Camera.main.WorldToScreenPoint(targetPostion);
+            Vector2 screenPosition = Camera.main.WorldToScreenPoint(targetPosition);
             heroTank.CalculateAngleTower(screenPosition, false);
         }
     }

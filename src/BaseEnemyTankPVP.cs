@@ -157,21 +157,21 @@ public class BaseEnemyTankPVP : BaseTankPVP
 
         // Each component lies in [-1, 1]; the drive is normalized, so the tank moves at moveForce
         // whatever the draw's length.
-        Vector2 temp = new Vector2(Random.Range(-1f, 1f), Random.Range(-1f, 1f));
+        Vector2 direction = new Vector2(Random.Range(-1f, 1f), Random.Range(-1f, 1f));
 
         //проверка на стену
         RaycastHit hit;
         // The probe starts one step ahead along MoveTo's drive, (-y, 0, x) of the draw, and looks 3
         // units further. On a wall the direction is redrawn once, and the new draw is not checked.
-        if (Physics.Raycast(transform.position + new Vector3(-temp.y, 0, temp.x), new Vector3(-temp.y, 0, temp.x), out hit, 3))
+        if (Physics.Raycast(transform.position + new Vector3(-direction.y, 0, direction.x), new Vector3(-direction.y, 0, direction.x), out hit, 3))
         {
             if (hit.transform.tag == "Wall")
             {
-                temp = new Vector2(Random.Range(-1f, 1f), Random.Range(-1f, 1f));
+                direction = new Vector2(Random.Range(-1f, 1f), Random.Range(-1f, 1f));
             }
         }
 
-        MoveTo(temp.normalized);
+        MoveTo(direction.normalized);
     }
 
 }

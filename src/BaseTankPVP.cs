@@ -291,7 +291,7 @@ public class BaseTankPVP : Photon.MonoBehaviour, ExplosionListener
     /// <summary>
     /// Метод передачи управления в класс
     /// </summary>
-    /// <param name="ax">Вектор для envet AxisMove</param>
+    /// <param name="ax">Вектор для event AxisMove</param>
     public void MoveTo(Vector2 ax)
     {
         if (invertedControl)

@@ -26,7 +26,7 @@ public class CameraFollow : MonoBehaviour
 
     private void LateUpdate()
     {
-        // Camera moes with basic logic.
+        // Camera moves with basic logic.
         if (playerToFollowTransform == null)
         {
             // Early out if we don't have a player

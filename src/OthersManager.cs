@@ -41,10 +41,10 @@ public class OthersManager : MonoBehaviour {
 
     public void Save()
     {
-        BinaryFormatter bf = new BinaryFormatter();
-        FileStream Fi = File.Create(GetSavedFilename());
-        bf.Serialize(Fi, info);
-        Fi.Close();
+        BinaryFormatter formatter = new BinaryFormatter();
+        FileStream file = File.Create(GetSavedFilename());
+        formatter.Serialize(file, info);
+        file.Close();
     }
 
     void InitStartLanguage()
@@ -54,16 +54,16 @@ public class OthersManager : MonoBehaviour {
         DontDestroyOnLoad(languageManager);
 
         //get system language
-        string ln = languageManager.GetSystemLanguageEnglishName();
+        string systemLanguage = languageManager.GetSystemLanguageEnglishName();
 
         // The first supported language whose English name contains the system language name wins.
         // If none matches, the current language is kept.
-        foreach (SmartCultureInfo sm in languageManager.GetSupportedLanguages())
+        foreach (SmartCultureInfo culture in languageManager.GetSupportedLanguages())
         {
 
-            if (sm.englishName.Contains(ln))
+            if (culture.englishName.Contains(systemLanguage))
             {
-                languageManager.ChangeLanguage(sm.languageCode);
+                languageManager.ChangeLanguage(culture.languageCode);
                 break;
             }
         }
@@ -73,10 +73,10 @@ public class OthersManager : MonoBehaviour {
     {
         if (File.Exists(GetSavedFilename()))
         {
-            BinaryFormatter bf = new BinaryFormatter();
-            FileStream Fi = File.Open(GetSavedFilename(), FileMode.Open);
-            info = (OthersInfo)bf.Deserialize(Fi);
-            Fi.Close();
+            BinaryFormatter formatter = new BinaryFormatter();
+            FileStream file = File.Open(GetSavedFilename(), FileMode.Open);
+            info = (OthersInfo)formatter.Deserialize(file);
+            file.Close();
             Debug.Log("load OthersInfo");
 
             Debug.Log("2. isSound = " + info.isSound);

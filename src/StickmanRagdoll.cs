@@ -7,13 +7,13 @@ public class StickmanRagdoll : MonoBehaviour
 		Rigidbody[] rigidbodies = GetComponentsInChildren<Rigidbody>();
 		int minForce = 300;
 		int maxForce = 400;
-		Vector3 randomHorizontal = new Vector3(Random.Range(-100, 100), Random.Range(-100, 100), Random.Range(-100, 100));
-		randomHorizontal.Normalize();
+		Vector3 randomDirection = new Vector3(Random.Range(-100, 100), Random.Range(-100, 100), Random.Range(-100, 100));
+		randomDirection.Normalize();
 		foreach (Rigidbody rig in rigidbodies)
 		{
 			// One shared direction for every body keeps the parts flying together; integer Range
 			// gives 300 to 399.
-			rig.AddForce(randomHorizontal * Random.Range(minForce, maxForce));
+			rig.AddForce(randomDirection * Random.Range(minForce, maxForce));
 		}
 		Destroy(gameObject, 4f);
 	}

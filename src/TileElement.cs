@@ -79,10 +79,10 @@ public class TileElement : MonoBehaviour {
 		}
 	}
 
-	bool GameObjectInArray(GameObject obj, GameObject[] ar)
+	bool GameObjectInArray(GameObject obj, GameObject[] array)
 	{
 		if (obj)
-		foreach (GameObject go in ar) {
+		foreach (GameObject go in array) {
 			if (obj.name == go.name + "(Clone)") {
 				return true;
 			}
