@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The campaign jobs L1 to L9, run in the scene Level through the example's commands.</summary>
+/// <summary>The campaign level, run in the scene Level through the example's commands.</summary>
 public class LevelTests
 {
 	/// <summary>COMMAND X Y at the screen point of a world position.</summary>
@@ -23,7 +23,7 @@ public class LevelTests
 	static bool Near(Vector3 a, Vector3 b, float tolerance) => Vector3.Distance(a, b) < tolerance;
 
 	[Fact]
-	public void L1_ArrowsAndTheMovePadDriveTheHero()
+	public void ArrowsAndTheMovePadDriveTheHero()
 	{
 		using (Harness h = new Harness().Start("Level", "platform WindowsEditor", "axis Horizontal 1", "frames 50"))
 		{
@@ -46,7 +46,7 @@ public class LevelTests
 	}
 
 	[Fact]
-	public void L2_ClickTurnsTheTurretFiresAndHitsTheEnemy()
+	public void ClickTurnsTheTurretFiresAndHitsTheEnemy()
 	{
 		using Harness h = new Harness().Start("Level", "platform WindowsEditor", "spawn TutorialTarget 4 -6", "frames 1");
 		BaseTank target = Harness.Get<BaseTank>("TutorialTarget(Clone)");
@@ -63,7 +63,7 @@ public class LevelTests
 	}
 
 	[Fact]
-	public void L3_TheFourTouchControlTypesAimAndFire()
+	public void TheFourTouchControlTypesAimAndFire()
 	{
 		// PadTap saved before the level starts: a tap on AttackButton aims at the tap and fires.
 		using Harness h = new Harness().Start("Level", "call OthersManager SetTypeControl PadTap", "load Level", "frames 1");
@@ -98,7 +98,7 @@ public class LevelTests
 	}
 
 	[Fact]
-	public void L3_LeftHandedPadsTradeSidesAndWorkAsOnTheRight()
+	public void LeftHandedPadsTradeSidesAndWorkAsOnTheRight()
 	{
 		using Harness h = new Harness().Start("Level", "call OthersManager UseControlLeftHand true", "call OthersManager SetTypeControl 2PadsNeedShoot", "load Level", "frames 1",
 			"pointer MoveJoystick down 1670 250", "pointer MoveJoystick drag 1570 250", "frames 20", "pointer MoveJoystick up 1570 250",
@@ -115,7 +115,7 @@ public class LevelTests
 	}
 
 	[Fact]
-	public void L4_HeroWeaponsFollowTypeBullet()
+	public void HeroWeaponsFollowTypeBullet()
 	{
 		using (Harness h = new Harness().Start("Level", "platform WindowsEditor", "click 960 0", "frames 150"))
 		{
@@ -172,7 +172,7 @@ public class LevelTests
 	}
 
 	[Fact]
-	public void L5_EnemiesWanderAndFireAsTheirClassSays()
+	public void EnemiesWanderAndFireAsTheirClassSays()
 	{
 		using Harness h = new Harness().Start("Level", "set LevelProgressManager LevelProgressManager.isDoubleHealth true", "load Level",
 			"spawn EnemyTank1 6 -12", "spawn EnemyTank2 8 14", "spawn EnemyTank3 -8 -14", "spawn Turel 10 -17", "spawn TutorialTarget 10 17", "frames 1");
@@ -205,7 +205,7 @@ public class LevelTests
 	}
 
 	[Fact]
-	public void L5_EnemiesFireAtAHeroThatAWallHalfHides()
+	public void EnemiesFireAtAHeroThatAWallHalfHides()
 	{
 		// Each ray to the hero's first check point meets a wall; the second reaches the hero.
 		using Harness h = new Harness().Start("Level", "spawn Turel -6 0", "spawn EnemyTank 6 0", "set EnemyTank(Clone) EnemyTank.moveForce 0",
@@ -214,7 +214,7 @@ public class LevelTests
 	}
 
 	[Fact]
-	public void L6_TheLastEnemysDeathWinsTheLevel()
+	public void TheLastEnemysDeathWinsTheLevel()
 	{
 		using Harness h = new Harness().Start("Level", "frames 1");
 		for (int i = 0; i < 40 && !GameObject.Find("WinMenu"); i++) h.Do("pointer AimAttack down 1670 250", "frames 25");
@@ -228,7 +228,7 @@ public class LevelTests
 	}
 
 	[Fact]
-	public void L6_HeroWithDoubleHealthDiesAndTheGameIsOver()
+	public void HeroWithDoubleHealthDiesAndTheGameIsOver()
 	{
 		using Harness h = new Harness().Start("Level", "set LevelProgressManager LevelProgressManager.isDoubleHealth true", "load Level", "frames 1");
 		HeroTank hero = Harness.Get<HeroTank>("Hero");
@@ -249,7 +249,7 @@ public class LevelTests
 	}
 
 	[Fact]
-	public void L7_LevelPiecesReactToShotsAndTheHero()
+	public void LevelPiecesReactToShotsAndTheHero()
 	{
 		using Harness h = new Harness().Start("Level", "platform WindowsEditor", "spawn Barrel 6 -6", "spawn Barrel 6 -7.5", "spawn TileDestroy -4 -6",
 			"spawn GateButton 3 0", "spawn Teleports 7 0", "spawn TileElement -8 -15", "frames 1");
@@ -284,7 +284,7 @@ public class LevelTests
 	}
 
 	[Fact]
-	public void L8_TheCameraFollowsTheHero()
+	public void TheCameraFollowsTheHero()
 	{
 		using Harness h = new Harness().Start("Level", "platform WindowsEditor", "axis Horizontal 1", "axis Vertical 1", "frames 50", "axis Horizontal 0", "axis Vertical 0", "frames 50");
 		Vector3 hero = Harness.Find("Hero").transform.position;
@@ -295,7 +295,7 @@ public class LevelTests
 	}
 
 	[Fact]
-	public void L9_PauseStopsTheLevelAndASecondClickResumesIt()
+	public void PauseStopsTheLevelAndASecondClickResumesIt()
 	{
 		using Harness h = new Harness().Start("Level", "platform WindowsEditor", "axis Horizontal 1", "frames 25", "call MenuInGame ClickPause");
 		Assert.Equal(0, Time.timeScale);

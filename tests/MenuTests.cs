@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// M1 Settings, M2 saved options and language, M3 sound.
+/// Settings, saved options and language, sound.
 /// </summary>
 public class MenuTests
 {

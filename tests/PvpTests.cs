@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The PvP jobs P1..P7, run through the example's command reader.</summary>
+/// <summary>Online PvP, run through the example's command reader.</summary>
 public class PvpTests
 {
 	/// <summary>This client creates the room, the other player joins it and shows their tank at spawn point 1.</summary>
